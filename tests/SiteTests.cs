@@ -68,5 +68,35 @@ namespace DarkSoulsOnlineWebsite.Tests
                 Cache.RefreshCache();
             }
         }
+
+        [Fact]
+        public async Task PagesShowTheirValuesFromTheDatabase()
+        {
+            Dictionary<string, string[]> pages = new Dictionary<string, string[]>
+            {
+                ["/Home/Start"] = new[] { "https://t.example/ds3", "https://t.example/ds2", "https://h.example/ds3", "https://h.example/ds2", "https://p.example/patch" },
+                ["/Home/Rules"] = new[] { "Rule one&#xA;Rule two" },
+                ["/Home/Help"] = new[] { "<td>Item A</td><td>DS3 A</td><td>DS2 A</td>", "<td>Item B</td><td>DS3 B</td><td>DS2 B</td>" },
+                ["/Home/Donate"] = new[] { "https://donate.example/Velnolia" },
+                ["/Home/Source"] = new[] { "href=\"https://s.example/source\"" },
+            };
+            foreach (KeyValuePair<string, string[]> page in pages)
+            {
+                string html = await client.GetStringAsync(page.Key);
+                foreach (string value in page.Value)
+                {
+                    Assert.Contains(value, html);
+                }
+            }
+        }
+
+        [Fact]
+        public async Task ErrorPageShowsItsRequestIdAndIsNotStored()
+        {
+            HttpResponseMessage response = await client.GetAsync("/Home/Error");
+
+            Assert.True(response.Headers.CacheControl!.NoStore);
+            Assert.Matches("Request ID: <code>[^<]+</code>", await response.Content.ReadAsStringAsync());
+        }
     }
 }
