@@ -61,6 +61,8 @@ namespace DarkSoulsOnlineWebsite.Tests
             try
             {
                 Assert.Throws<IndexOutOfRangeException>(Cache.RefreshCache);
+                // The minutely refresh meets the same missing setting and the site keeps running.
+                Thread.Sleep(1000 * 61);
             }
             finally
             {

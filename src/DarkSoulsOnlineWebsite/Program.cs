@@ -94,13 +94,20 @@ namespace DarkSoulsOnlineWebsite
         {
             RefreshCache();
             // The loop never ends; IsBackground lets the process exit without joining it. An
-            // exception in RefreshCache ends this thread and later refreshes stop.
+            // exception in RefreshCache is written out and the next minute tries again.
             new Thread(() =>
             {
                 for(;; )
                 {
                     Thread.Sleep(1000 * 60);
-                    RefreshCache();
+                    try
+                    {
+                        RefreshCache();
+                    }
+                    catch (Exception e)
+                    {
+                        Console.WriteLine(e.Message);
+                    }
                 }
             }) { IsBackground = true }.Start();
         }
