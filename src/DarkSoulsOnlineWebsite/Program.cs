@@ -1,4 +1,3 @@
-using DarkSoulsOnlineWebsite;
 using System.Data;
 using System.Data.SqlClient;
 
